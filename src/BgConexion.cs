@@ -670,8 +670,8 @@ namespace CydaTec
             return iRows;
         }
         /// <summary>
-        /// This stored-procedure overload does not enlist in an active transaction, unlike the
-        /// ref-array overload.
+        /// This stored-procedure overload enlists in an active transaction, like the ref-array
+        /// overload.
         /// </summary>
         public int ExecuteNonQuery(string strCommand, List<DbParameter> oParameterCollection)
         {
@@ -693,7 +693,7 @@ namespace CydaTec
                 //mandar los datos al command
                 oCommand.CommandText = strCommand;
                 oCommand.Connection = oConnection;
-
+                if (oTransaction != null) oCommand.Transaction = oTransaction;
                 oCommand.CommandType = CommandType.StoredProcedure;
 
                 for (iCouter = 0; iCouter < oParameterCollection.Count; iCouter++)
@@ -1221,12 +1221,10 @@ namespace CydaTec
                 ExceptionOcurr = false;
                 oTransactionCommand.CommandType = CommandType.Text;
                 oTransactionCommand.CommandText = strCommand;
+                oTransactionCommand.Parameters.Clear();
 
                 for (int iCounter = 0; iCounter < oParameterCollection.Count; iCounter++)
                 {
-                    // Parameters build up on the shared command across calls, because the
-                    // collection is never cleared. A second call with parameters sends the earlier
-                    // ones too.
                     oTransactionCommand.Parameters.Add(oParameterCollection[iCounter]);
                 }
 
@@ -1309,8 +1307,7 @@ namespace CydaTec
             try
             {
                 ExceptionOcurr = false;
-                // The reader that ExecuteReader returns here is never closed by this method, so
-                // the connection stays open after it returns.
+                // The reader is passed to CloseReaderAndConnection once it has been read.
                 oReader = ExecuteReader(strCommand);
                 if (oReader != null)
                 {
@@ -1327,6 +1324,7 @@ namespace CydaTec
                 {
                     bRes = false;
                 }
+                CloseReaderAndConnection(oReader);
             }
             catch (DbException Ex)
             {
@@ -1363,6 +1361,7 @@ namespace CydaTec
                 {
                     bRes = false;
                 }
+                CloseReaderAndConnection(oReader);
             }
             catch (DbException Ex)
             {
@@ -1393,6 +1392,7 @@ namespace CydaTec
                 {
                     bRes = false;
                 }
+                CloseReaderAndConnection(oReader);
             }
             catch (DbException Ex)
             {
