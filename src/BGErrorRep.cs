@@ -26,7 +26,7 @@ namespace CydaTec
             {
                 sw = File.AppendText(sArchivo);
             }
-            sw.WriteLine(String.Format("{0:dd/MM/yyyy hh:mm:ss}\t{1}\t{2}\t{3}\n(STACK TRACE : {4} )", DateTime.Now, ex.Source, ex.Message, saMensaje,ex.StackTrace));
+            sw.WriteLine(String.Format("{0:dd/MM/yyyy HH:mm:ss}\t{1}\t{2}\t{3}\n(STACK TRACE : {4} )", DateTime.Now, ex.Source, ex.Message, saMensaje,ex.StackTrace));
             sw.Close();
 
         }

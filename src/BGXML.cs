@@ -30,6 +30,8 @@ namespace CydaTec
                                 {
                                    enobjeto=true;
                                 }
+                                else
+                                   enobjeto=false;
                             }
                             else if (leer.Name == "QUERY")
                             {
@@ -39,7 +41,7 @@ namespace CydaTec
                                     if (leer.Value == inQuery)
                                     {
                                         sSQL = leer.ReadString();
-                                        sSQL = sSQL.Replace(Environment.NewLine,"");
+                                        sSQL = sSQL.Replace(Environment.NewLine," ");
                                         sSQL = sSQL.Replace("\t", " ");
                                         enobjeto = false;
                                     }

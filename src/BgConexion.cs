@@ -109,9 +109,9 @@ namespace CydaTec
             }
             catch (Exception Ex)
             {
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
-                // Logs the failure and then rethrows it, so callers of OpenConnection see open
-                // failures as exceptions and not as return values.
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                // Logs the failure when Error is assigned and then rethrows it, so callers of
+                // OpenConnection see open failures as exceptions and not as return values.
                 throw (Ex);
             }
         }
@@ -129,7 +129,7 @@ namespace CydaTec
             }
             catch (Exception Ex)
             {
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
             }
         }
 
@@ -212,7 +212,7 @@ namespace CydaTec
             {
                 tmpDataSet = null;
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
             }
             // Runs after the catch, so the connection this call opened is closed on both success
             // and a caught failure. OpenOnce is reset so the next call starts clean.
@@ -269,7 +269,7 @@ namespace CydaTec
             {
                 tmpDataSet = null;
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
             }
 
             if (OpenOnce)
@@ -310,7 +310,7 @@ namespace CydaTec
             {
                 LastException = Ex;
                 tmpDataTable = null;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
             }
             if (OpenOnce)
             {
@@ -347,7 +347,7 @@ namespace CydaTec
             {
                 LastException = Ex;
                 dataTable = null;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
             }
             if (OpenOnce)
             {
@@ -392,7 +392,7 @@ namespace CydaTec
             {
                 dataTable = null;
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
             }
             if (OpenOnce)
             {
@@ -437,7 +437,7 @@ namespace CydaTec
             {
                 tmpDataTable = null;
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
             }
             if (OpenOnce)
             {
@@ -488,7 +488,7 @@ namespace CydaTec
             {
                 tmpDataTable = null;
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
             }
             if (OpenOnce)
             {
@@ -530,7 +530,7 @@ namespace CydaTec
             {
                 tmpDataReader = null;
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
             }
             return tmpDataReader;
         }
@@ -565,7 +565,7 @@ namespace CydaTec
             {
                 tmpDataReader = null;
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
             }
             return tmpDataReader;
         }
@@ -600,7 +600,7 @@ namespace CydaTec
             {
                 tmpDataReader = null;
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
             }
             return tmpDataReader;
         }
@@ -659,7 +659,7 @@ namespace CydaTec
                 LastException = Ex;
                 // This overload logs the stack trace together with the command text instead of the
                 // exception message.
-                _Error.Agregar(Ex, Ex.StackTrace+strCommand, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.StackTrace+strCommand, _ArchivoError);
                 iRows = -1;
             }
             if (OpenOnce)
@@ -705,7 +705,7 @@ namespace CydaTec
             catch (Exception Ex)
             {
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
                 iRows = -1;
             }
 
@@ -749,7 +749,7 @@ namespace CydaTec
             catch (Exception Ex)
             {
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
                 iRows = -1;
             }
 
@@ -790,7 +790,7 @@ namespace CydaTec
             {
                 iResult = 0;
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
 
             }
 
@@ -832,7 +832,7 @@ namespace CydaTec
             {
                 iResult = 0;
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
 
             }
 
@@ -871,7 +871,7 @@ namespace CydaTec
             {
                 sResult = string.Empty;
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
 
             }
 
@@ -913,7 +913,7 @@ namespace CydaTec
             {
                 sResult = string.Empty;
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
 
             }
 
@@ -1041,7 +1041,7 @@ namespace CydaTec
             {
                 bRes = false;
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
 
             }
 
@@ -1088,7 +1088,7 @@ namespace CydaTec
             {
                 bRes = false;
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
 
             }
 
@@ -1135,7 +1135,7 @@ namespace CydaTec
             {
                 bRes = false;
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
             }
 
             if (OpenOnce)
@@ -1203,7 +1203,7 @@ namespace CydaTec
             catch (Exception Ex)
             {
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
                 return false;
             }
 
@@ -1234,7 +1234,7 @@ namespace CydaTec
             catch (Exception Ex)
             {
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
                 return false;
             }
         }
@@ -1261,7 +1261,7 @@ namespace CydaTec
             catch (Exception Ex)
             {
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
                 return false;
             }
         }
@@ -1330,7 +1330,7 @@ namespace CydaTec
             {
                 bRes = false;
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
 
             }
             return bRes;
@@ -1367,7 +1367,7 @@ namespace CydaTec
             {
                 bRes = false;
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
 
             }
             return bRes;
@@ -1398,7 +1398,7 @@ namespace CydaTec
             {
                 bRes = false;
                 LastException = Ex;
-                _Error.Agregar(Ex, Ex.Message, _ArchivoError);
+                if (_Error != null) _Error.Agregar(Ex, Ex.Message, _ArchivoError);
 
             }
             return bRes;

@@ -84,6 +84,9 @@ namespace Tests
             Assert.True(oConexion.ExceptionOcurr);
             Assert.NotNull(oConexion.LastException);
             Assert.Contains("no_existe", File.ReadAllText(sLog));
+            BgConexion oSinError = new BgConexion(oCadena.ConnectionString, oCadena.ProviderName, sLog);
+            Assert.Null(oSinError.FillDataTable("SELECT * FROM no_existe"));
+            Assert.True(oSinError.ExceptionOcurr);
 
             Assert.NotNull(oConexion.FillDataTable("SELECT * FROM articulo"));
             Assert.False(oConexion.ExceptionOcurr);
