@@ -677,7 +677,7 @@ namespace CydaTec
         {
             int iRows = -1;
             DbCommand oCommand;
-            int iCouter;
+            int iCounter;
             try
             {
 
@@ -696,9 +696,9 @@ namespace CydaTec
                 if (oTransaction != null) oCommand.Transaction = oTransaction;
                 oCommand.CommandType = CommandType.StoredProcedure;
 
-                for (iCouter = 0; iCouter < oParameterCollection.Count; iCouter++)
+                for (iCounter = 0; iCounter < oParameterCollection.Count; iCounter++)
                 {
-                    oCommand.Parameters.Add(oParameterCollection[iCouter]);
+                    oCommand.Parameters.Add(oParameterCollection[iCounter]);
                 }
                 iRows = oCommand.ExecuteNonQuery();
             }
@@ -722,7 +722,7 @@ namespace CydaTec
         {
             int iRows = -1;
             DbCommand oCommand;
-            int iCouter;
+            int iCounter;
             try
             {
 
@@ -740,9 +740,9 @@ namespace CydaTec
                 oCommand.Connection = oConnection;
                 if (oTransaction != null) oCommand.Transaction = oTransaction;
                 oCommand.CommandType = CommandType.StoredProcedure;
-                for (iCouter = 0; iCouter < oParameterCollection.Length; iCouter++)
+                for (iCounter = 0; iCounter < oParameterCollection.Length; iCounter++)
                 {
-                    oCommand.Parameters.Add(oParameterCollection[iCouter]);
+                    oCommand.Parameters.Add(oParameterCollection[iCounter]);
                 }
                 iRows = oCommand.ExecuteNonQuery();
             }
@@ -805,7 +805,7 @@ namespace CydaTec
         public int ExecuteScalarInt(string strCommand,List<DbParameter> oParameterCollection)
         {
             DbCommand oCommand;
-            int iResult = 0; int iCouter;
+            int iResult = 0; int iCounter;
             try
             {
 
@@ -822,9 +822,9 @@ namespace CydaTec
                 oCommand.Connection = oConnection;
                 oCommand.CommandType = CommandType.StoredProcedure;
 
-                for (iCouter = 0; iCouter < oParameterCollection.Count; iCouter++)
+                for (iCounter = 0; iCounter < oParameterCollection.Count; iCounter++)
                 {
-                    oCommand.Parameters.Add(oParameterCollection[iCouter]);
+                    oCommand.Parameters.Add(oParameterCollection[iCounter]);
                 }
                 iResult = Convert.ToInt32(oCommand.ExecuteScalar());
             }
@@ -886,7 +886,7 @@ namespace CydaTec
         public string ExecuteScalarString(string strCommand, List<DbParameter> oParameterCollection)
         {
             DbCommand oCommand;
-            string sResult = string.Empty; int iCouter;
+            string sResult = string.Empty; int iCounter;
             try
             {
 
@@ -903,9 +903,9 @@ namespace CydaTec
                 oCommand.Connection = oConnection;
                 oCommand.CommandType = CommandType.StoredProcedure;
 
-                for (iCouter = 0; iCouter < oParameterCollection.Count; iCouter++)
+                for (iCounter = 0; iCounter < oParameterCollection.Count; iCounter++)
                 {
-                    oCommand.Parameters.Add(oParameterCollection[iCouter]);
+                    oCommand.Parameters.Add(oParameterCollection[iCounter]);
                 }
                 sResult = Convert.ToString(oCommand.ExecuteScalar());
             }
@@ -963,9 +963,9 @@ namespace CydaTec
                 sError = "despues de asignar commandtype";
                 if (oTransaction != null) oCommand.Transaction = oTransaction;
                 sError = "despues de otransaction";
-                for (int iCouter = 0; iCouter < oParameterCollection.Count; iCouter++)
+                for (int iCounter = 0; iCounter < oParameterCollection.Count; iCounter++)
                 {
-                    oCommand.Parameters.Add(oParameterCollection[iCouter]);
+                    oCommand.Parameters.Add(oParameterCollection[iCounter]);
                     // Appends one marker per parameter added, so the log shows how many were
                     // attached before a failure.
                     sError += "-0-";
@@ -1058,7 +1058,7 @@ namespace CydaTec
         {
             bool bRes = false;
             DbCommand oCommand;
-            int iCouter;
+            int iCounter;
             try
             {
 
@@ -1077,9 +1077,9 @@ namespace CydaTec
                 oCommand.CommandType = CommandType.StoredProcedure;
                 if (oTransaction != null) oCommand.Transaction = oTransaction;
 
-                for (iCouter = 0; iCouter < oParameterCollection.Count; iCouter++)
+                for (iCounter = 0; iCounter < oParameterCollection.Count; iCounter++)
                 {
-                    oCommand.Parameters.Add(oParameterCollection[iCouter]);
+                    oCommand.Parameters.Add(oParameterCollection[iCounter]);
                 }
                 oCommand.ExecuteNonQuery();
                 bRes = true;
