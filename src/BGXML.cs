@@ -9,11 +9,9 @@ namespace CydaTec
     {
         public static string LeerQueryXml(string inTipo,string inQuery, string RutaXml)
         {
-            string valor=string.Empty;
-            string sArchivo = RutaXml;
             string sSQL=string.Empty;
             
-            using (XmlTextReader leer = new XmlTextReader(sArchivo))
+            using (XmlTextReader leer = new XmlTextReader(RutaXml))
             {
                     leer.XmlResolver = null;
                     leer.MoveToContent();
@@ -62,10 +60,8 @@ namespace CydaTec
         {
             Dictionary<string, string> fila=null; 
             ArrayList dt = new ArrayList();
-            string sArchivo = RutaXml;
-            string sSQL=string.Empty;
             
-            using (XmlTextReader leer = new XmlTextReader(sArchivo))
+            using (XmlTextReader leer = new XmlTextReader(RutaXml))
             {
                     leer.XmlResolver = null;
                     leer.MoveToContent();

@@ -617,9 +617,6 @@ namespace CydaTec
                     oReader.Close();
                 }
                 oReader.Dispose();
-                // Only the local copy of the reference is cleared; the caller's variable still
-                // points to the disposed reader.
-                oReader = null;
             }
             CloseConnection();
         }
@@ -971,7 +968,7 @@ namespace CydaTec
                     sError += "-0-";
                 }
                 sError = "despues de asignar parametros";
-                int iResult = oCommand.ExecuteNonQuery();
+                oCommand.ExecuteNonQuery();
                 sError = "despues de executenonquery";
                 // Output values are only read after ExecuteNonQuery, when the provider has filled
                 // them in. Input-only parameters are skipped.
@@ -1104,7 +1101,6 @@ namespace CydaTec
         {
             bool bRes = false;
             DbCommand oCommand;
-            DbParameter oParameter;
 
             try
             {
@@ -1123,9 +1119,8 @@ namespace CydaTec
                 oCommand.Connection = oConnection;
                 oCommand.CommandType = CommandType.StoredProcedure;
                 if (oTransaction != null) oCommand.Transaction = oTransaction;
-                foreach (DbParameter Param in oParametros)
+                foreach (DbParameter oParameter in oParametros)
                 {
-                    oParameter = Param;
                     oCommand.Parameters.Add(oParameter);
                 }
                 oCommand.ExecuteNonQuery();
